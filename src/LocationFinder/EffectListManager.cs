@@ -52,6 +52,24 @@ public class EffectListRef
     }
 }
 
+/// <summary>
+/// A prefab by name, looked up in ZNetScene when Load runs.
+/// </summary>
+public class EffectRef
+{
+    public readonly string m_prefabName;
+    public EffectList.EffectData m_data = new();
+    public bool m_isValid;
+
+    public EffectRef(string prefabName) => m_prefabName = prefabName;
+
+    public void Load()
+    {
+        m_data = new EffectList.EffectData { m_prefab = ZNetScene.instance.GetPrefab(m_prefabName), m_enabled = true };
+        m_isValid = m_data.m_prefab != null;
+    }
+}
+
 public static class EffectListManager
 {
     public static readonly List<EffectListRef> m_effectListRefs = new();

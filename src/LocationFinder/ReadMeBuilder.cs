@@ -79,8 +79,8 @@ public static class ReadMeBuilder
         {
             ItemDrop drop = item.Prefab.GetComponent<ItemDrop>();
             string id = drop.name;
-            string name = drop.m_itemData.m_shared.m_name;
-            string description = drop.m_itemData.m_shared.m_description;
+            string name = Localization.instance.Localize(drop.m_itemData.m_shared.m_name);
+            string description = Localization.instance.Localize(drop.m_itemData.m_shared.m_description);
             
             string iconUrl = $"https://raw.githubusercontent.com/QuavoRia/LocationFinder/refs/heads/master/icons/{drop.name}.png";
             // For example, "Wood x 5, Stone x 2". The string is empty when an item has no

@@ -6,6 +6,9 @@ using UnityEngine;
 
 namespace LocationFinder;
 
+// The game has a Trader class of its own in the global namespace, which would hide ItemManager's.
+using Trader = ItemManager.Trader;
+
 /// <summary>
 /// Creates the ring items, each with an SE_LocationFinder equip effect aimed at one location prefab
 /// name. Also keeps the set of prefab names the rings target.
@@ -90,7 +93,7 @@ public static class Rings
         // reach another.
         statusEffect.name = "SE_LocationFinder_Temple";
         statusEffect.m_targetLocationName = "StartTemple";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         // The localization keys embed the lowercased prefab name, such as "templering_rs" for
         // TempleRing_RS, so renaming the prefab renames both the name key and the tooltip key.
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Temple").Key;
@@ -116,7 +119,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Memorial";
         statusEffect.m_targetLocationName = "NorthMemorialPlace";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Memorial").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja guides you to the forgotten warriors' resting place.").Key;
         statusEffect.m_spriteId = "mapicon_memorialplace";
@@ -146,7 +149,7 @@ public static class Rings
         statusEffect.name = "SE_LocationFinder_Brenna";
         // Each Hildir ring targets a different prefab even though all three share one icon.
         statusEffect.m_targetLocationName = "Hildir_crypt";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Brenna").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja's blessing reveals the way to Brenna's crypt.").Key;
         statusEffect.m_spriteId = "mapicon_hildir1";
@@ -171,7 +174,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_FrostCultist";
         statusEffect.m_targetLocationName = "Hildir_cave";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Geirrhafa").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja's blessing reveals the way to Geirrhafa's lair.").Key;
         // Uses the same "mapicon_hildir1" icon as the Brenna and Tower rings; only
@@ -198,7 +201,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_GoblinTower";
         statusEffect.m_targetLocationName = "Hildir_plainsfortress";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Tower").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja's blessing reveals the way to the goblin fortress.").Key;
         statusEffect.m_spriteId = "mapicon_hildir1";
@@ -221,7 +224,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_GoblinKing";
         statusEffect.m_targetLocationName = "GoblinKing";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Yagluth").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to Yagluth's altar.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
@@ -244,7 +247,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_FrozenKing";
         statusEffect.m_targetLocationName = "DN_Bossroom";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Kall").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to Kall's lair.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
@@ -268,7 +271,7 @@ public static class Rings
         // Many instances of one prefab can exist. TryGetNearestLocation picks the closest one by
         // horizontal distance, and the same applies to the trader, tailor and witch rings.
         statusEffect.m_targetLocationName = "AncientUpgradeStation";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Forge").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja guides you to the nearest Ancient Forge.").Key;
         statusEffect.m_spriteId = "mapicon_upgradestation";
@@ -291,7 +294,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Fader";
         statusEffect.m_targetLocationName = "FaderLocation";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Fader").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to Fader's lair.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
@@ -315,7 +318,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Bonemass";
         statusEffect.m_targetLocationName = "Bonemass";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Bonemass").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to Bonemass's altar.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
@@ -340,7 +343,7 @@ public static class Rings
         statusEffect.name = "SE_LocationFinder_Queen";
         // Only this exact prefab name, including its trailing digit, is treated as a target.
         statusEffect.m_targetLocationName = "Mistlands_DvergrBossEntrance1";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("The Queen").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to the Queen's lair.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
@@ -363,7 +366,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Moder";
         statusEffect.m_targetLocationName = "Dragonqueen";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Moder").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to Moder's altar.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
@@ -386,7 +389,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Haldor";
         statusEffect.m_targetLocationName = "Vendor_BlackForest";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Trader").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja guides you to the nearest wandering merchant.").Key;
         statusEffect.m_spriteId = "mapicon_trader";
@@ -409,7 +412,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Hildir";
         statusEffect.m_targetLocationName = "Hildir_camp";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Tailor").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja guides you to the nearest tailor's camp.").Key;
         statusEffect.m_spriteId = "mapicon_hildir";
@@ -432,7 +435,7 @@ public static class Rings
         
         statusEffect.name = "SE_LocationFinder_BogWitch";
         statusEffect.m_targetLocationName = "BogWitch_Camp";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Witch").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja guides you to the nearest Bog Witch.").Key;
         statusEffect.m_spriteId = "mapicon_bogwitch_camp";
@@ -455,7 +458,7 @@ public static class Rings
     
         statusEffect.name = "SE_LocationFinder_Elder";
         statusEffect.m_targetLocationName = "GDKing";
-        statusEffect.m_spawnEffects = new EffectList(new EffectListRef("sfx_demister_start"));
+        statusEffect.m_spawnEffects = new EffectListRef("sfx_demister_start");
         statusEffect.m_name = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_name").English("Elder").Key;
         statusEffect.m_tooltip = "$" + new LocalizeKey("$se_" + item.Prefab.name.ToLower() + "_tooltip").English("Freyja reveals the way to the Elder's altar.").Key;
         statusEffect.m_spriteId = "mapicon_boss";
