@@ -149,7 +149,7 @@ namespace BepInEx.Configuration
         public override object BoxedValue { get => Value!; set => Value = (T)value; }
     }
 
-    public class ConfigDescription(string description, AcceptableValueBase? acceptableValues = null, params object[] tags)
+    public class ConfigDescription(string description, AcceptableValueBase? acceptableValues = null)
     {
         public string Description { get; } = description;
         public AcceptableValueBase? AcceptableValues { get; } = acceptableValues;

@@ -144,14 +144,12 @@ public class StatusEffect : ScriptableObject
     public string m_name = "";
     public string m_tooltip = "";
     public Sprite? m_icon;
-    public float m_ttl;
-    protected float m_time;
-    protected Character? m_character;
+    protected Character m_character = null!;
 
     public virtual void Setup(Character character) => m_character = character;
-    public virtual void UpdateStatusEffect(float dt) => m_time += dt;
-    /// <summary>The time left, for an effect that runs out.</summary>
-    public virtual string GetIconText() => m_ttl > 0f ? $"{(int)(m_ttl - m_time)}s" : "";
+    public virtual void UpdateStatusEffect(float dt) { }
+    /// <summary>The game shows the time left of an effect that runs out; an equipped ring's has none.</summary>
+    public virtual string GetIconText() => "";
     public virtual void Stop() { }
 }
 
@@ -211,7 +209,6 @@ public class Recipe : ScriptableObject
 {
     public ItemDrop m_item = null!;
     public int m_amount = 1;
-    public bool m_enabled = true;
     public CraftingStation? m_craftingStation;
     public int m_minStationLevel = 1;
     public Piece.Requirement[] m_resources = [];
@@ -228,7 +225,6 @@ public class Piece : MonoBehaviour
 
 public class CraftingStation : MonoBehaviour
 {
-    public string m_name = "";
 }
 
 public class Trader : MonoBehaviour

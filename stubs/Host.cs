@@ -107,7 +107,7 @@ public static class Host
             return prefab;
         }
 
-        Prefab("forge").AddComponent<CraftingStation>().m_name = "$piece_forge";
+        Prefab("forge").AddComponent<CraftingStation>();
         Prefab("Hildir").AddComponent<Trader>();
         GameObject crow = Prefab("Crow");
         var model = new GameObject("Model");

@@ -38,6 +38,15 @@ internal static class Game
         return Host.StartWorld(world);
     }
 
+    /// <summary>Starts the world, equips the ring and steps one frame.</summary>
+    public static (Character, StatusEffect) Wear(string ring, string world, params (string, Toggle)[] settings)
+    {
+        Character player = Start(world, settings);
+        StatusEffect effect = Host.Equip(player, ring)!;
+        Host.Step(effect, 0.05f);
+        return (player, effect);
+    }
+
     public static GuideOrb? Orb => Resources.FindObjectsOfTypeAll<GuideOrb>().SingleOrDefault();
 
     public static void Run(StatusEffect effect, float seconds, Action? eachFrame = null)

@@ -8,18 +8,10 @@ namespace Tests;
 
 public class GuideTests
 {
-    private static (Character, StatusEffect) Wear(string ring, string world, params (string, Toggle)[] settings)
-    {
-        Character player = Game.Start(world, settings);
-        StatusEffect effect = Host.Equip(player, ring)!;
-        Host.Step(effect, 0.05f);
-        return (player, effect);
-    }
-
     [Fact]
     public void GuideFliesToTheNearestLocationAndCirclesIt()
     {
-        (_, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0 6\nVendor_BlackForest -45 0 0 6");
+        (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0 6\nVendor_BlackForest -45 0 0 6");
         GuideOrb orb = Game.Orb!;
         Assert.True(Vector3.Distance(orb.transform.position, new Vector3(0.2f, 1f, 0f)) < 1f);
 
@@ -39,7 +31,7 @@ public class GuideTests
     [Fact]
     public void OrbitIsThreeMetersAtLeast()
     {
-        (_, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 20 0 0 0");
+        (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 20 0 0 0");
         Game.Run(effect, 4f);
         Game.Run(effect, 2f, () => Assert.InRange(Utils.DistanceXZ(Game.Orb!.transform.position, new Vector3(20, 0, 0)), 2f, 4f));
         Host.Unequip(effect);
@@ -48,7 +40,7 @@ public class GuideTests
     [Fact]
     public void IconTextAndIconFollowTheSettings()
     {
-        (_, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 40", ("Use Location Icon", Toggle.On));
+        (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 40", ("Use Location Icon", Toggle.On));
         Assert.Equal("50m", effect.GetIconText());
         Assert.Equal("mapicon_trader", effect.m_icon!.name);
 
@@ -65,7 +57,7 @@ public class GuideTests
     {
         int SfxCount() => Resources.FindObjectsOfTypeAll<GameObject>().Count(g => g.name == "sfx_demister_start(Clone)");
         int before = SfxCount();
-        (_, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0", ("Spawn Sfx", Toggle.On));
+        (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0", ("Spawn Sfx", Toggle.On));
         Assert.Equal(before + 1, SfxCount());
         Transform bird = Game.Orb!.transform.Find("Orb Parent/Crow");
         Assert.True(bird.gameObject.activeSelf);
@@ -75,7 +67,7 @@ public class GuideTests
         try
         {
             Game.Setting("Show Bird", Toggle.On).Value = Toggle.Off;
-            (_, effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0");
+            (_, effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0");
             Assert.False(Game.Orb!.transform.Find("Orb Parent/Crow").gameObject.activeSelf);
             Assert.Equal(before + 1, SfxCount());
             Host.Unequip(effect);
@@ -89,7 +81,7 @@ public class GuideTests
     [Fact]
     public void GuideGoesWhenItsOwnerDiesOrIsLeftBehind()
     {
-        (Character player, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0 6");
+        (Character player, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 30 0 0 6");
         player.m_health = 0f;
         Game.Run(effect, 0.5f);
         Assert.Null(Game.Orb);
@@ -113,7 +105,7 @@ public class GuideTests
         rock.transform.position = new Vector3(8f, 1.5f, 0f);
         try
         {
-            (_, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 40 0 0 6");
+            (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 40 0 0 6");
             float closest = float.MaxValue;
             Game.Run(effect, 2f, () => closest = Math.Min(closest, Vector3.Distance(Game.Orb!.transform.position, rock.transform.position)));
             Assert.True(closest > 1.5f, $"passed {closest} m from the rock's center");
@@ -129,7 +121,7 @@ public class GuideTests
     [Fact]
     public void GuideKeepsAboveWaterAndClimbsBeforeRisingGround()
     {
-        (_, StatusEffect effect) = Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 60 0 0 6");
+        (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 60 0 0 6");
         ZoneSystem.instance.m_waterLevel = 3f;
         ZoneSystem.instance.m_terrain = p => p.x > 20f ? 6f : 0f;
         var heights = new List<Vector3>();

@@ -13,9 +13,7 @@ public class LocationTests
     [Fact]
     public void NearestLocationOfTheRingsKindIsTheTarget()
     {
-        Character player = Game.Start("player 0 0 0\nVendor_BlackForest 100 0 0 12\nVendor_BlackForest -30 5 10 9\nHildir_camp 5 0 5");
-        StatusEffect effect = Host.Equip(player, "TraderRing_RS")!;
-        Host.Step(effect, 0.05f);
+        (_, StatusEffect effect) = Game.Wear("TraderRing_RS", "player 0 0 0\nVendor_BlackForest 100 0 0 12\nVendor_BlackForest -30 5 10 9\nHildir_camp 5 0 5");
 
         Assert.Equal("31m", effect.GetIconText());
         Assert.Equal((new Vector3(-30, 5, 10), 9f), (Nearest("Vendor_BlackForest")!.Value.position, Nearest("Vendor_BlackForest")!.Value.exteriorRadius));
@@ -69,8 +67,7 @@ public class LocationTests
     [Fact]
     public void NoLocationOfTheKindGivesNoTargetAndNoGuide()
     {
-        Character player = Game.Start("player 0 0 0\nVendor_BlackForest 10 0 0");
-        StatusEffect effect = Host.Equip(player, "GoblinRing_RS")!;
+        (_, StatusEffect effect) = Game.Wear("GoblinRing_RS", "player 0 0 0\nVendor_BlackForest 10 0 0");
         Game.Run(effect, 1f);
 
         Assert.Equal("No Target", effect.GetIconText());
