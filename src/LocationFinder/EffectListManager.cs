@@ -24,8 +24,7 @@ public class EffectListRef
         var tempEffectRefs = new List<EffectRef>();
         foreach (var effectName in effectNames)
         {
-            var effectRef = new EffectRef(effectName);
-            tempEffectRefs.Add(effectRef);
+            tempEffectRefs.Add(new EffectRef(effectName));
         }
 
         m_effectRefs = tempEffectRefs.ToArray();
@@ -40,15 +39,15 @@ public class EffectListRef
 
     public void Load()
     {
-        var tempEffectRefs = new List<EffectList.EffectData>();
+        var effectData = new List<EffectList.EffectData>();
         foreach (var effectRef in m_effectRefs)
         {
             effectRef.Load();
             // Invalid refs are dropped, so the result can be shorter than m_effectRefs, or empty.
             if (!effectRef.m_isValid) continue;
-            tempEffectRefs.Add(effectRef.m_data);
+            effectData.Add(effectRef.m_data);
         }
-        m_effectList.m_effectPrefabs = tempEffectRefs.ToArray();
+        m_effectList.m_effectPrefabs = effectData.ToArray();
     }
 }
 
