@@ -62,9 +62,9 @@ public static class ReadMeBuilder
     public static void Build()
     {
         ExportLocalization();
-        BuildAlt();
+        BuildReadme();
     }
-    public static void BuildAlt()
+    public static void BuildReadme()
     {
         if (!buildReadme) return;
         string folderPath = Path.Combine(Paths.ConfigPath, "LocationFinder");
@@ -91,7 +91,7 @@ public static class ReadMeBuilder
             {
                 // Only the first icon is exported. It is named after the prefab so the file
                 // matches iconUrl.
-                IconExport.ExportSprite(drop.m_itemData.m_shared.m_icons[0], folderPath, $"{drop.name}");
+                IconExport.ExportSprite(drop.m_itemData.m_shared.m_icons[0], folderPath, drop.name);
             }
             
             sb.AppendLine($"| ![{id}]({iconUrl}) | `{id}` | {Clean(name)} | {Clean(description)} | {Clean(resources)} |");
