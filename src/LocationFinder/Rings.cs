@@ -48,8 +48,7 @@ public static class Rings
 
         // A single English text for the "$se_no_target" key, shared by every ring instead of being
         // registered per item.
-        LocalizeKey se_no_target = new LocalizeKey("$se_no_target");
-        se_no_target.English("No Target");
+        new LocalizeKey("$se_no_target").English("No Target");
         
         // Scans every item registered through ItemManager, not only the rings above. Each prefab
         // must carry an ItemDrop, since the component is dereferenced without a null check.
