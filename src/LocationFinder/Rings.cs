@@ -470,7 +470,7 @@ public static class Rings
     /// ItemManager item, rings or not, with the same camera distance and rotation.
     /// </summary>
     [HarmonyPatch(typeof(ObjectDB), nameof(ObjectDB.CopyOtherDB))]
-    private static class ObjectDB_Awake
+    private static class ObjectDB_CopyOtherDB
     {
         private static void Postfix(ObjectDB __instance)
         {
